@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class StatusJSONDataVO
+{
+    public string MsgID;
+    public string GameState;
+}
