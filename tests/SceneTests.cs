@@ -186,7 +186,7 @@ public class MainTests : IDisposable
         Assert.False(play.activeSelf);
         Assert.True(stop.activeSelf);
         host.Type("click stopMusicBtn");
-        Assert.Equal(2, host.Find("Song").GetComponents<AudioSource>().FindAll(a => a.isPlaying).Count);
+        Assert.All(host.Find("Song").GetComponents<AudioSource>(), a => Assert.True(a.isPlaying));
         Assert.True(play.activeSelf);
         Assert.False(stop.activeSelf);
     }
