@@ -31,17 +31,17 @@ public static class Scene
         return host;
     }
 
-    public static void WaitForData()
+    public static void WaitForData(int count = 1)
     {
         Stopwatch clock = Stopwatch.StartNew();
-        while (UDPManager.GetInstance().dataQueue.Count == 0 && clock.ElapsedMilliseconds < 3000) System.Threading.Thread.Sleep(1);
+        while (UDPManager.GetInstance().dataQueue.Count < count && clock.ElapsedMilliseconds < 3000) System.Threading.Thread.Sleep(1);
     }
 
-    /// <summary>Sends a datagram as the bikes do, then runs the frame that reads it.</summary>
-    public static void Send(this Host host, string json)
+    /// <summary>Sends datagrams as the bikes do, then runs the one frame that reads them all.</summary>
+    public static void Send(this Host host, params string[] jsons)
     {
-        UDPManager.SendUdp(Port, "127.0.0.1", json);
-        WaitForData();
+        foreach (string json in jsons) UDPManager.SendUdp(Port, "127.0.0.1", json);
+        WaitForData(jsons.Length);
         host.Frames(1);
     }
 
@@ -120,6 +120,10 @@ public class MainTests : IDisposable
         Assert.True(host.riders[0].transform.position.x > -10 + 1);
         Assert.True(host.riders[1].transform.position.x > host.riders[0].transform.position.x);
         Assert.Equal(-14, host.riders[2].transform.position.x);
+
+        host.Send(Scene.Rider(2, "A03,Bob", 5, 1), Scene.Rider(3, "A04,Eve", 5, 1));
+        Assert.Equal("A03\nBob", host.Text("Rider2"));
+        Assert.Equal("A04\nEve", host.Text("Rider3"));
     }
 
     [Fact]
@@ -227,8 +231,9 @@ public class ExhibitionAndDemoTests : IDisposable
             Assert.Equal("玩家 " + (i + 1), row.GetChild(i).Find("name").GetComponent<Text>().text);
             Assert.Equal(i == 0, Raised(row.GetChild(i).gameObject));
         }
-        host.Send(Scene.Rider(2, "A03,Bob", 15, 1));
+        host.Send(Scene.Rider(2, "A03,Bob", 15, 1), Scene.Rider(3, "A04,Eve", 15, 1));
         Assert.Equal("A03,Bob", host.Text("2"));
+        Assert.Equal("A04,Eve", host.Text("3"));
         Assert.Equal("A03,Bob", host.Text("Rider2"));
         Assert.Equal(14.99f, host.riders[2].GetComponent<Animator>().speed, 3);
 

@@ -153,13 +153,14 @@ public class Main1 : MonoBehaviour
         {
             JSON_Data = UDPManager.GetInstance().dataQueue.Dequeue().ToString();
         }
-		if (JSON_Data != null && JSON_Data != string.Empty) {
+		while (JSON_Data != null && JSON_Data != string.Empty) {
 			BicycleJSONDataVO bicycleData = JsonUtility.FromJson<BicycleJSONDataVO>(JSON_Data);
 
             bicycleVODirc[bicycleData.ID].playerName = bicycleData.userName;
             bicycleVODirc[bicycleData.ID].Speed = bicycleData.speed;
 
             bicycleVODirc[bicycleData.ID].activeFlag = true;
+            JSON_Data = UDPManager.GetInstance().dataQueue.Count > 0 ? UDPManager.GetInstance().dataQueue.Dequeue().ToString() : string.Empty;
         }
         UDPManager.GetInstance().dataQueue.Clear();
 

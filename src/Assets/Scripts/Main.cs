@@ -192,7 +192,7 @@ public class Main : MonoBehaviour
                 JSON_Data = tempObj.ToString();
             }
         }
-        if (JSON_Data != null && JSON_Data != string.Empty)
+        while (JSON_Data != null && JSON_Data != string.Empty)
         {
             try
             {
@@ -241,6 +241,7 @@ public class Main : MonoBehaviour
             catch (Exception)
             {
             }
+            JSON_Data = UDPManager.GetInstance().dataQueue.Count > 0 ? UDPManager.GetInstance().dataQueue.Dequeue().ToString() : string.Empty;
         }
         #endregion 
 

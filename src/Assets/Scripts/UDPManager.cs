@@ -15,7 +15,7 @@ public class UDPManager
 
     int port = 8888;
 
-    public Queue dataQueue = new Queue();
+    public Queue dataQueue = Queue.Synchronized(new Queue());
 
     public UDPManager()
     {
