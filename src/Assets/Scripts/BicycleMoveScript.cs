@@ -72,12 +72,12 @@ public class Main1 : MonoBehaviour
 
 
             BicycleVO bicycleVO = new BicycleVO();
-            var securePathToTween = bicycleList[i].transform.
+            var pathTweener = bicycleList[i].transform.
                 DOPath(tempPosList, durTime, prePath.pathType, PathMode.Full3D, 10).
                 SetAutoKill(false).SetLoops(-1).SetEase(Ease.Linear).SetLookAt(0).SetOptions(true, AxisConstraint.None, AxisConstraint.None);
-            securePathToTween.ForceInit();
+            pathTweener.ForceInit();
             bicycleVO.ID = i;
-            bicycleVO.pathTweener = securePathToTween;
+            bicycleVO.pathTweener = pathTweener;
             bicycleVO.animator = bicycleList[i].GetComponent<Animator>();
             bicycleVOList.Add(bicycleVO);
             bicycleVODirc.Add(bicycleVO.ID, bicycleVO);
@@ -233,11 +233,11 @@ public class Main2 : MonoBehaviour
             }
 
             BicycleVO bicycleVO = new BicycleVO();
-            var securePathToTween = bicycleList[i].transform.
+            var pathTweener = bicycleList[i].transform.
                 DOPath(tempPosList, durTime, prePath.pathType, PathMode.Full3D, 10).
                 SetAutoKill(false).SetLoops(-1).SetEase(Ease.Linear).SetLookAt(0).SetOptions(true, AxisConstraint.None, AxisConstraint.None);
-            securePathToTween.ForceInit();
-            bicycleVO.pathTweener = securePathToTween;
+            pathTweener.ForceInit();
+            bicycleVO.pathTweener = pathTweener;
 
             bicycleVO.animator = bicycleList[i].GetComponent<Animator>();
             bicycleVOList.Add(bicycleVO);
