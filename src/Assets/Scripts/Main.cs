@@ -249,7 +249,7 @@ public class Main : MonoBehaviour
         #region 排序(插入排序比较少)
         if (Time.time - sortDelayCal > rankSortIntervel)
         {
-            (sortListBicycleVOList as List<BicycleVO>).Sort(new BicycleDistanceCompare());
+            sortListBicycleVOList.Sort(new BicycleDistanceCompare());
             for (int i = 0; i < sortListBicycleVOList.Count; i++)
             {
                 sortListBicycleVOList[i].rank = i;
