@@ -375,7 +375,7 @@ public class Main : MonoBehaviour
 				bicycleVO.tween.timeScale = 0;
 			}
             #endregion
-            if (bicycleVO.Speed > 3)
+            if (bicycleVO.Speed > Change_Focus_Value)
             {
                 if (bicycleVO.isAppear)
                 {
